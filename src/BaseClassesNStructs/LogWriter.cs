@@ -3,7 +3,8 @@ using System;
 namespace eBuzz.BaseClassesNStructs
 {
     /// <summary>
-    /// Writes the categories' errors to standard error, one line per call.
+    /// Writes the categories' errors to standard error, one entry per call: the time and the four
+    /// values on one line, followed by any further lines of the error text (a stack trace).
     /// </summary>
     public static class LogWriter
     {
