@@ -78,6 +78,7 @@ namespace eBuzz.MFMessages
             catch (Exception e)
             {
                 LogWriter.WriteErrorLog("Message.cs", "DividendOrderRealTime", "ProcessMessage", e.ToString());
+                outputMessage = new eBuzzMessage();
             }
             return outputMessage;
         }

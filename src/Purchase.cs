@@ -77,7 +77,7 @@ namespace eBuzz.MFMessages
                     messageToPublish.MessageCatCode = this.messageCatCode;
                     messageToPublish.SubscribedUsers = new BaseClassesNStructs.UserInfo[] { subscribedUserInfo };
                     // Formatting happens inside the try, so a bad code or too few fields is logged
-                    // and leaves the partly filled message to be returned.
+                    // and an empty message is returned.
                     messageToPublish.MessageContent = this.FormatMessage(strMessage);
                     messageToPublish.PreferredGatewayIds = null;
                     messageToPublish.PreferredChannelTemplateIds = null;
@@ -92,6 +92,7 @@ namespace eBuzz.MFMessages
             catch (Exception ex)
             {
                 LogWriter.WriteErrorLog("MFMessage.cs", "PurchaseOrderRealTime", "ProcessMessage", ex.ToString());
+                messageToPublish = new eBuzzMessage();
             }
 
             return messageToPublish;

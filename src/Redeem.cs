@@ -77,8 +77,8 @@ namespace eBuzz.MFMessages
 
                     messageToPublish.MessageCatCode = this.messageCatCode;
                     messageToPublish.SubscribedUsers = new BaseClassesNStructs.UserInfo[] { subscribedUserInfo };
-                    // Any index or parse error while formatting is caught below and the message is
-                    // returned half filled.
+                    // Any index or parse error while formatting is caught below and an empty
+                    // message is returned.
                     messageToPublish.MessageContent = this.FormatMessage(strMessage);
                     messageToPublish.PreferredGatewayIds = null;
                     messageToPublish.PreferredChannelTemplateIds = null;
@@ -95,6 +95,7 @@ namespace eBuzz.MFMessages
             catch (Exception ex)
             {
                 LogWriter.WriteErrorLog("Message.cs", "RedeemOrderRealTime", "ProcessMessage", ex.ToString());
+                messageToPublish = new eBuzzMessage();
             }
 
             return messageToPublish;

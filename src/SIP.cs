@@ -76,8 +76,8 @@ namespace eBuzz.MFMessages
 
                     messageToPublish.MessageCatCode = this.messageCatCode;
                     messageToPublish.SubscribedUsers = new BaseClassesNStructs.UserInfo[] { subscribedUserInfo };
-                    // Too few fields for the event code throws inside this try and leaves the rest
-                    // of the message unset.
+                    // Too few fields for the event code throws inside this try, and an empty
+                    // message is returned.
                     messageToPublish.MessageContent = this.FormatMessage(strMessage);
                     messageToPublish.PreferredGatewayIds = null;
                     messageToPublish.PreferredChannelTemplateIds = null;
@@ -94,6 +94,7 @@ namespace eBuzz.MFMessages
             catch (Exception ex)
             {
                 LogWriter.WriteErrorLog("Message.cs", "SIPOrderRealTime", "ProcessMessage", ex.ToString());
+                messageToPublish = new eBuzzMessage();
             }
 
             return messageToPublish;

@@ -73,8 +73,8 @@ namespace eBuzz.MFMessages
 
                     messageToPublish.MessageCatCode = this.messageCatCode;
                     messageToPublish.SubscribedUsers = new BaseClassesNStructs.UserInfo[] { subscribedUserInfo };
-                    // Too few fields or a bad code throws here and is caught, leaving later fields
-                    // unset.
+                    // Too few fields or a bad code throws here and is caught, and an empty message
+                    // is returned.
                     messageToPublish.MessageContent = this.FormatMessage(strMessage);
                     messageToPublish.PreferredGatewayIds = null;
                     messageToPublish.PreferredChannelTemplateIds = null;
@@ -90,6 +90,7 @@ namespace eBuzz.MFMessages
             catch (Exception ex)
             {
                 LogWriter.WriteErrorLog("Message.cs", "STPOrderRealTime", "ProcessMessage", ex.ToString());
+                messageToPublish = new eBuzzMessage();
             }
 
             return messageToPublish;

@@ -78,14 +78,15 @@ namespace eBuzz.MFMessages
                     outputMessage.PreferredUserCategories = null; 
                     outputMessage.PreferredChannelIds = null;
                     // The vendor comes from the category settings keyed by this category's code; a
-                    // code missing from that list throws and is logged, leaving the message partly
-                    // filled.
+                    // code missing from that list throws and is logged, and an empty message is
+                    // returned.
                     outputMessage.PreferredSMSVendor = msgCatInfoList[outputMessage.MessageCatCode].SMSVenderId;
                 }
             }
             catch (Exception e)
             {
                 LogWriter.WriteErrorLog("Message.cs", "SWITCHOrderRealTime", "ProcessMessage", e.ToString());
+                outputMessage = new eBuzzMessage();
             }
             return outputMessage;
         }

@@ -75,8 +75,7 @@ namespace eBuzz.MFMessages
 
                     messageToPublish.MessageCatCode = this.messageCatCode;
                     messageToPublish.SubscribedUsers = new BaseClassesNStructs.UserInfo[] { subscribedUserInfo };
-                    // Formatting errors are swallowed by the catch below, returning the message
-                    // with only the earlier fields set.
+                    // Formatting errors are caught below, and an empty message is returned.
                     messageToPublish.MessageContent = this.FormatMessage(strMessage);
                     messageToPublish.PreferredGatewayIds = null;
                     messageToPublish.PreferredChannelTemplateIds = null;
@@ -92,6 +91,7 @@ namespace eBuzz.MFMessages
             catch (Exception ex)
             {
                 LogWriter.WriteErrorLog("Message.cs", "SWPOrderRealTime", "ProcessMessage", ex.ToString());
+                messageToPublish = new eBuzzMessage();
             }
 
             return messageToPublish;

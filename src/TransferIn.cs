@@ -71,13 +71,14 @@ namespace eBuzz.MFMessages
                     outputMessage.PreferredUserCategories = null;
                     outputMessage.PreferredChannelIds = null;
                     // A category code missing from the category list throws here after the content
-                    // is set, and the exception is only logged.
+                    // is set; the exception is logged and an empty message is returned.
                     outputMessage.PreferredSMSVendor = msgCatInfoList[outputMessage.MessageCatCode].SMSVenderId;
                 }
             }
             catch (Exception e)
             {
                 LogWriter.WriteErrorLog("Message.cs", "TransferInOrderRealTime", "ProcessMessage", e.ToString());
+                outputMessage = new eBuzzMessage();
             }
             return outputMessage;
         }

@@ -77,6 +77,7 @@ namespace eBuzz.MFMessages
             catch (Exception e)
             {
                 LogWriter.WriteErrorLog("Message.cs", "TriggerOrderRealTime", "ProcessMessage", e.ToString());
+                outputMessage = new eBuzzMessage();
             }
             return outputMessage;
         }

@@ -185,18 +185,26 @@ public class CategoryTests
         Assert.Contains("InvalidCastException", log);
     }
 
+    // A body too short for its code, or a category code with no entry in the shared list, fails
+    // after the subscriber is found; nothing is left in the message to publish.
     [Theory]
     [MemberData(nameof(Categories))]
-    public void CategoryMissingFromListKeepsContentAndLogs(string name)
+    public void FailureAfterTheSubscriberIsFoundGivesEmptyMessage(string name)
     {
         BaseMessageCategory category = Join(name, Probe);
+        var messages = new List<eBuzzMessage>();
+
+        string log = ErrorsOf(() => messages.Add(category.ProcessMessage(new Message(HandledCode[name] + "|u1|g1"))));
         category.MessageCatCode = 999;
-        eBuzzMessage m = null;
+        log += ErrorsOf(() => messages.Add(category.ProcessMessage(new Message(HandledCode[name] + "|u1|g1" + Tail))));
 
-        string log = ErrorsOf(() => m = category.ProcessMessage(new Message(HandledCode[name] + "|u1|g1" + Tail)));
-
-        Assert.StartsWith("0 ", m.MessageContent);
-        Assert.Equal(0, m.PreferredSMSVendor);
+        Assert.All(messages, m =>
+        {
+            Assert.Null(m.Subject);
+            Assert.Null(m.SubscribedUsers);
+            Assert.Null(m.MessageContent);
+        });
+        Assert.Contains("IndexOutOfRangeException", log);
         Assert.Contains("KeyNotFoundException", log);
     }
 }
