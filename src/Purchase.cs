@@ -109,54 +109,54 @@ namespace eBuzz.MFMessages
             // is segment 0 and code 6 is segment 5.
             string[] allMsg = formattedMessage.Split('|');
 
-            if (Convert.ToInt32(inputMessage[0]) == 1)
+            if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_PURCHASE_ORDER_PLACED)
                 formattedMessage = allMsg[0];
-            else if (Convert.ToInt32(inputMessage[0]) == 2)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_PURCHASE_ORDER_EXPORTED)
                 formattedMessage = allMsg[1];
-            else if (Convert.ToInt32(inputMessage[0]) == 3)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_PURCHASE_ORDER_CONFIRMED)
                 formattedMessage = allMsg[2];
-            else if (Convert.ToInt32(inputMessage[0]) == 4)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_PURCHASE_ORDER_REJECTED)
                 formattedMessage = allMsg[3];
-            else if (Convert.ToInt32(inputMessage[0]) == 5)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_PURCHASE_ORDER_MODIFIED)
                 formattedMessage = allMsg[4];
-            else if (Convert.ToInt32(inputMessage[0]) == 6)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_PURCHASE_ORDER_CANCELLED)
                 formattedMessage = allMsg[5];
 
 
             // Field positions differ by code: 3 takes NAV from field 10, 4 takes REASON from field
             // 8, 5 takes its date from field 9 and 6 from field 7.
-            if (Convert.ToInt32(inputMessage[0]) == 1)
+            if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_PURCHASE_ORDER_PLACED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=AMOUNT=%%", inputMessage[5]);
                 formattedMessage = formattedMessage.Replace("%%=DATE=%%", inputMessage[6]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 2)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_PURCHASE_ORDER_EXPORTED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=AMOUNT=%%", inputMessage[5]);
                 formattedMessage = formattedMessage.Replace("%%=DATE=%%", inputMessage[6]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 3)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_PURCHASE_ORDER_CONFIRMED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=AMOUNT=%%", inputMessage[5]);
                 formattedMessage = formattedMessage.Replace("%%=NAV=%%", inputMessage[10]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 4)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_PURCHASE_ORDER_REJECTED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=AMOUNT=%%", inputMessage[5]);
                 formattedMessage = formattedMessage.Replace("%%=REASON=%%", inputMessage[8]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 5)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_PURCHASE_ORDER_MODIFIED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=OLDAMOUNT=%%", inputMessage[5]);
                 formattedMessage = formattedMessage.Replace("%%=NEWAMOUNT=%%", inputMessage[6]);
                 formattedMessage = formattedMessage.Replace("%%=DATE=%%", inputMessage[9]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 6)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_PURCHASE_ORDER_CANCELLED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=AMOUNT=%%", inputMessage[5]);

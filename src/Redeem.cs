@@ -110,45 +110,45 @@ namespace eBuzz.MFMessages
             string formattedMessage = this.messageFormatter;
             string[] allMsg = formattedMessage.Split('|');
 
-            if (Convert.ToInt32(inputMessage[0]) == 7)
+            if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_REDEEM_ORDER_PLACED)
                 formattedMessage = allMsg[0];
-            else if (Convert.ToInt32(inputMessage[0]) == 8)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_REDEEM_ORDER_EXPORTED)
                 formattedMessage = allMsg[1];
-            else if (Convert.ToInt32(inputMessage[0]) == 9)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_REDEEM_ORDER_CONFIRMED)
                 formattedMessage = allMsg[2];
-            else if (Convert.ToInt32(inputMessage[0]) == 10)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_REDEEM_ORDER_REJECTED)
                 formattedMessage = allMsg[3];
-            else if (Convert.ToInt32(inputMessage[0]) == 11)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_REDEEM_ORDER_MODIFIED)
                 formattedMessage = allMsg[4];
-            else if (Convert.ToInt32(inputMessage[0]) == 12)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_REDEEM_ORDER_CANCELLED)
                 formattedMessage = allMsg[5];
 
             // Code 9 fills only scheme and amount; code 11 needs ten fields because its date is
             // field 9, and code 12 reads units from 6 and its date from 7.
-            if (Convert.ToInt32(inputMessage[0]) == 7)
+            if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_REDEEM_ORDER_PLACED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=AMOUNT=%%", inputMessage[5]);
                 formattedMessage = formattedMessage.Replace("%%=DATE=%%", inputMessage[6]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 8)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_REDEEM_ORDER_EXPORTED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=AMOUNT=%%", inputMessage[5]);
                 formattedMessage = formattedMessage.Replace("%%=DATE=%%", inputMessage[6]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 9)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_REDEEM_ORDER_CONFIRMED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=AMOUNT=%%", inputMessage[5]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 10)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_REDEEM_ORDER_REJECTED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=AMOUNT=%%", inputMessage[5]);
                 formattedMessage = formattedMessage.Replace("%%=REASON=%%", inputMessage[8]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 11)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_REDEEM_ORDER_MODIFIED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=OLDAMOUNT=%%", inputMessage[5]);
@@ -157,7 +157,7 @@ namespace eBuzz.MFMessages
                 formattedMessage = formattedMessage.Replace("%%=NEWUNITS=%%", inputMessage[8]);
                 formattedMessage = formattedMessage.Replace("%%=DATE=%%", inputMessage[9]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 12)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_REDEEM_ORDER_CANCELLED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=AMOUNT=%%", inputMessage[5]);

@@ -111,77 +111,77 @@ namespace eBuzz.MFMessages
 
             // A non-numeric field 0 throws; a code outside 13 to 21 returns the whole formatter
             // untouched.
-            if (Convert.ToInt32(inputMessage[0]) == 13)
+            if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SIP_ORDER_PLACED)
                 formattedMessage = allMsg[0];
-            else if (Convert.ToInt32(inputMessage[0]) == 14)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SIP_ORDER_EXPORTED)
                 formattedMessage = allMsg[1];
-            else if (Convert.ToInt32(inputMessage[0]) == 15)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SIP_ORDER_CONFIRMED)
                 formattedMessage = allMsg[2];
-            else if (Convert.ToInt32(inputMessage[0]) == 16)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SIP_ORDER_REJECTED)
                 formattedMessage = allMsg[3];
-            else if (Convert.ToInt32(inputMessage[0]) == 17)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SIP_ORDER_MODIFIED)
                 formattedMessage = allMsg[4];
-            else if (Convert.ToInt32(inputMessage[0]) == 18)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SIP_ORDER_CANCELLED)
                 formattedMessage = allMsg[5];
-            else if (Convert.ToInt32(inputMessage[0]) == 19)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SIP_INSTALLMENT_CANCELLED)
                 formattedMessage = allMsg[6];
-            else if (Convert.ToInt32(inputMessage[0]) == 21)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SIP_ORDER_STOPPED)
                 formattedMessage = allMsg[7];
-            else if (Convert.ToInt32(inputMessage[0]) == 20)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SIP_ADVANCE_NOTIFICATION)
                 formattedMessage = allMsg[8];
 
             // Codes 20 and 21 read their date from field 5, while code 19 uses field 6 for the
             // date and field 7 for the instalment id.
-            if (Convert.ToInt32(inputMessage[0]) == 13)
+            if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SIP_ORDER_PLACED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=AMOUNT=%%", inputMessage[5]);
                 formattedMessage = formattedMessage.Replace("%%=DATE=%%", inputMessage[6]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 14)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SIP_ORDER_EXPORTED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=AMOUNT=%%", inputMessage[5]);
                 formattedMessage = formattedMessage.Replace("%%=DATE=%%", inputMessage[6]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 15)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SIP_ORDER_CONFIRMED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=AMOUNT=%%", inputMessage[5]);
                 formattedMessage = formattedMessage.Replace("%%=NAV=%%", inputMessage[10]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 16)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SIP_ORDER_REJECTED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=AMOUNT=%%", inputMessage[5]);
                 formattedMessage = formattedMessage.Replace("%%=REASON=%%", inputMessage[8]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 17)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SIP_ORDER_MODIFIED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=OLDAMOUNT=%%", inputMessage[5]);
                 formattedMessage = formattedMessage.Replace("%%=NEWAMOUNT=%%", inputMessage[6]);               
                 formattedMessage = formattedMessage.Replace("%%=DATE=%%", inputMessage[9]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 18)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SIP_ORDER_CANCELLED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=AMOUNT=%%", inputMessage[5]);
                 formattedMessage = formattedMessage.Replace("%%=DATE=%%", inputMessage[7]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 19)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SIP_INSTALLMENT_CANCELLED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=AMOUNT=%%", inputMessage[5]);
                 formattedMessage = formattedMessage.Replace("%%=DATE=%%", inputMessage[6]);
                 formattedMessage = formattedMessage.Replace("%%=INSTALLMENTID=%%", inputMessage[7]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 21)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SIP_ORDER_STOPPED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=DATE=%%", inputMessage[5]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 20)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SIP_ADVANCE_NOTIFICATION)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=DATE=%%", inputMessage[5]);

@@ -105,42 +105,42 @@ namespace eBuzz.MFMessages
             string formattedMessage = this.messageFormatter;
             string[] allMsg = formattedMessage.Split('|');
 
-            if (Convert.ToInt32(inputMessage[0]) == 30)
+            if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_STP_ORDER_PLACED)
                 formattedMessage = allMsg[0];
-            else if (Convert.ToInt32(inputMessage[0]) == 31)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_STP_ORDER_EXPORTED)
                 formattedMessage = allMsg[1];
-            else if (Convert.ToInt32(inputMessage[0]) == 32)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_STP_ORDER_CONFIRMED)
                 formattedMessage = allMsg[2];
-            else if (Convert.ToInt32(inputMessage[0]) == 33)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_STP_ORDER_REJECTED)
                 formattedMessage = allMsg[3];
-            else if (Convert.ToInt32(inputMessage[0]) == 34)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_STP_ORDER_MODIFIED)
                 formattedMessage = allMsg[4];
-            else if (Convert.ToInt32(inputMessage[0]) == 35)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_STP_ORDER_CANCELLED)
                 formattedMessage = allMsg[5];
-            else if (Convert.ToInt32(inputMessage[0]) == 36)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_STP_INSTALLMENT_CANCELLED)
                 formattedMessage = allMsg[6];
-            else if (Convert.ToInt32(inputMessage[0]) == 37)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_STP_ORDER_STOPPED)
                 formattedMessage = allMsg[7];
-            else if (Convert.ToInt32(inputMessage[0]) == 38)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_STP_TARGET_SCHEME_MODIFIED)
                 formattedMessage = allMsg[8];
 
             // Codes 30 and 31 also fill the target scheme from field 7, alongside the source
             // scheme from field 4.
-            if (Convert.ToInt32(inputMessage[0]) == 30)
+            if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_STP_ORDER_PLACED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=AMOUNT=%%", inputMessage[5]);
                 formattedMessage = formattedMessage.Replace("%%=DATE=%%", inputMessage[6]);
                 formattedMessage = formattedMessage.Replace("%%=TARGETSCHEME=%%", inputMessage[7]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 31)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_STP_ORDER_EXPORTED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=AMOUNT=%%", inputMessage[5]);
                 formattedMessage = formattedMessage.Replace("%%=DATE=%%", inputMessage[6]);
                 formattedMessage = formattedMessage.Replace("%%=TARGETSCHEME=%%", inputMessage[7]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 32)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_STP_ORDER_CONFIRMED)
             {
                 // Code 32 fills no source scheme; it needs eleven fields, reading NAV from 10 and
                 // AMC name from 9.
@@ -149,38 +149,38 @@ namespace eBuzz.MFMessages
                 formattedMessage = formattedMessage.Replace("%%=NAV=%%", inputMessage[10]);
                 formattedMessage = formattedMessage.Replace("%%=AMCNAME=%%", inputMessage[9]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 33)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_STP_ORDER_REJECTED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=AMOUNT=%%", inputMessage[5]);
                 formattedMessage = formattedMessage.Replace("%%=REASON=%%", inputMessage[8]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 34)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_STP_ORDER_MODIFIED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=OLDAMOUNT=%%", inputMessage[5]);
                 formattedMessage = formattedMessage.Replace("%%=NEWAMOUNT=%%", inputMessage[6]);
                 formattedMessage = formattedMessage.Replace("%%=DATE=%%", inputMessage[9]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 35)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_STP_ORDER_CANCELLED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=AMOUNT=%%", inputMessage[5]);
                 formattedMessage = formattedMessage.Replace("%%=DATE=%%", inputMessage[7]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 36)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_STP_INSTALLMENT_CANCELLED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=AMOUNT=%%", inputMessage[5]);
                 formattedMessage = formattedMessage.Replace("%%=DATE=%%", inputMessage[6]);
                 formattedMessage = formattedMessage.Replace("%%=INSTALLMENTID=%%", inputMessage[7]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 37)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_STP_ORDER_STOPPED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=DATE=%%", inputMessage[5]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 38)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_STP_TARGET_SCHEME_MODIFIED)
             {
                 // Code 38 reads the old and new target schemes from fields 5 and 6 and its date
                 // from field 7.

@@ -106,70 +106,70 @@ namespace eBuzz.MFMessages
             string formattedMessage = this.messageFormatter;
             string[] allMsg = formattedMessage.Split('|');
 
-            if (Convert.ToInt32(inputMessage[0]) == 22)
+            if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SWP_ORDER_PLACED)
                 formattedMessage = allMsg[0];
-            else if (Convert.ToInt32(inputMessage[0]) == 23)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SWP_ORDER_EXPORTED)
                 formattedMessage = allMsg[1];
-            else if (Convert.ToInt32(inputMessage[0]) == 24)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SWP_ORDER_CONFIRMED)
                 formattedMessage = allMsg[2];
-            else if (Convert.ToInt32(inputMessage[0]) == 25)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SWP_ORDER_REJECTED)
                 formattedMessage = allMsg[3];
-            else if (Convert.ToInt32(inputMessage[0]) == 26)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SWP_ORDER_MODIFIED)
                 formattedMessage = allMsg[4];
-            else if (Convert.ToInt32(inputMessage[0]) == 27)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SWP_ORDER_CANCELLED)
                 formattedMessage = allMsg[5];
-            else if (Convert.ToInt32(inputMessage[0]) == 28)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SWP_INSTALLMENT_CANCELLED)
                 formattedMessage = allMsg[6];
-            else if (Convert.ToInt32(inputMessage[0]) == 29)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SWP_ORDER_STOPPED)
                 formattedMessage = allMsg[7];
 
             // Code 24 reads NAV from field 10, so it needs eleven fields; codes 26 takes its date
             // from field 9 and 27 from field 7; 29 uses field 5.
-            if (Convert.ToInt32(inputMessage[0]) == 22)
+            if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SWP_ORDER_PLACED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=AMOUNT=%%", inputMessage[5]);
                 formattedMessage = formattedMessage.Replace("%%=DATE=%%", inputMessage[6]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 23)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SWP_ORDER_EXPORTED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=AMOUNT=%%", inputMessage[5]);
                 formattedMessage = formattedMessage.Replace("%%=DATE=%%", inputMessage[6]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 24)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SWP_ORDER_CONFIRMED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=AMOUNT=%%", inputMessage[5]);
                 formattedMessage = formattedMessage.Replace("%%=NAV=%%", inputMessage[10]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 25)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SWP_ORDER_REJECTED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=AMOUNT=%%", inputMessage[5]);
                 formattedMessage = formattedMessage.Replace("%%=REASON=%%", inputMessage[8]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 26)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SWP_ORDER_MODIFIED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=OLDAMOUNT=%%", inputMessage[5]);
                 formattedMessage = formattedMessage.Replace("%%=NEWAMOUNT=%%", inputMessage[6]);
                 formattedMessage = formattedMessage.Replace("%%=DATE=%%", inputMessage[9]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 27)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SWP_ORDER_CANCELLED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=AMOUNT=%%", inputMessage[5]);
                 formattedMessage = formattedMessage.Replace("%%=DATE=%%", inputMessage[7]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 28)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SWP_INSTALLMENT_CANCELLED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=AMOUNT=%%", inputMessage[5]);
                 formattedMessage = formattedMessage.Replace("%%=DATE=%%", inputMessage[6]);
                 formattedMessage = formattedMessage.Replace("%%=INSTALLMENTID=%%", inputMessage[7]);
             }
-            else if (Convert.ToInt32(inputMessage[0]) == 29)
+            else if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SWP_ORDER_STOPPED)
             {
                 formattedMessage = formattedMessage.Replace("%%=SCHEMENAME=%%", inputMessage[4]);
                 formattedMessage = formattedMessage.Replace("%%=DATE=%%", inputMessage[5]);
