@@ -50,7 +50,7 @@ namespace eBuzz.MFMessages
             {
                 // The body must be a string; if the cast fails, strMessage stays null and the next
                 // block throws and logs on the first index.
-                strMessage = ((string)oMessage.Body).Split('|');
+                strMessage = ((string)oMessage.Body).Split(eBuzzMFMessages.MFConstants.C_S_FIELD_DELIMITER);
             }
             catch (Exception ex)
             {
@@ -107,7 +107,7 @@ namespace eBuzz.MFMessages
             string formattedMessage = this.messageFormatter;
             // The formatter holds one template per code, pipe-separated in code order, so code 1
             // is segment 0 and code 6 is segment 5.
-            string[] allMsg = formattedMessage.Split('|');
+            string[] allMsg = formattedMessage.Split(eBuzzMFMessages.MFConstants.C_S_FIELD_DELIMITER);
 
             if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_PURCHASE_ORDER_PLACED)
                 formattedMessage = allMsg[0];

@@ -49,7 +49,7 @@ namespace eBuzz.MFMessages
             {
                 // A non-string body leaves strMessage null, so the lookup below throws and the
                 // error is logged.
-                strMessage = ((string)oMessage.Body).Split('|');
+                strMessage = ((string)oMessage.Body).Split(eBuzzMFMessages.MFConstants.C_S_FIELD_DELIMITER);
 
 
             }
@@ -108,7 +108,7 @@ namespace eBuzz.MFMessages
         public override string FormatMessage(string[] inputMessage)
         {
             string formattedMessage = this.messageFormatter;
-            string[] allMsg = formattedMessage.Split('|');
+            string[] allMsg = formattedMessage.Split(eBuzzMFMessages.MFConstants.C_S_FIELD_DELIMITER);
 
             if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_REDEEM_ORDER_PLACED)
                 formattedMessage = allMsg[0];

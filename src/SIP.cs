@@ -49,7 +49,7 @@ namespace eBuzz.MFMessages
             {
                 // If the body is not a string, strMessage is null and the second block fails on
                 // its first index.
-                strMessage = ((string)oMessage.Body).Split('|');
+                strMessage = ((string)oMessage.Body).Split(eBuzzMFMessages.MFConstants.C_S_FIELD_DELIMITER);
 
             }
             catch (Exception ex)
@@ -107,7 +107,7 @@ namespace eBuzz.MFMessages
         public override string FormatMessage(string[] inputMessage)
         {
             string formattedMessage = this.messageFormatter;
-            string[] allMsg = formattedMessage.Split('|');
+            string[] allMsg = formattedMessage.Split(eBuzzMFMessages.MFConstants.C_S_FIELD_DELIMITER);
 
             // A non-numeric field 0 throws; a code outside 13 to 21 returns the whole formatter
             // untouched.

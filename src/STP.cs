@@ -48,7 +48,7 @@ namespace eBuzz.MFMessages
             try
             {
                 // A non-string body leaves strMessage null, so the next block throws and logs.
-                strMessage = ((string)oMessage.Body).Split('|');
+                strMessage = ((string)oMessage.Body).Split(eBuzzMFMessages.MFConstants.C_S_FIELD_DELIMITER);
             }
             catch (Exception ex)
             {
@@ -103,7 +103,7 @@ namespace eBuzz.MFMessages
         public override string FormatMessage(string[] inputMessage)
         {
             string formattedMessage = this.messageFormatter;
-            string[] allMsg = formattedMessage.Split('|');
+            string[] allMsg = formattedMessage.Split(eBuzzMFMessages.MFConstants.C_S_FIELD_DELIMITER);
 
             if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_STP_ORDER_PLACED)
                 formattedMessage = allMsg[0];

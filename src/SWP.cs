@@ -47,7 +47,7 @@ namespace eBuzz.MFMessages
             {
                 // A body that is not a string leaves strMessage null and the lookup below throws
                 // into the log.
-                strMessage = ((string)oMessage.Body).Split('|');
+                strMessage = ((string)oMessage.Body).Split(eBuzzMFMessages.MFConstants.C_S_FIELD_DELIMITER);
 
 
             }
@@ -104,7 +104,7 @@ namespace eBuzz.MFMessages
         public override string FormatMessage(string[] inputMessage)
         {
             string formattedMessage = this.messageFormatter;
-            string[] allMsg = formattedMessage.Split('|');
+            string[] allMsg = formattedMessage.Split(eBuzzMFMessages.MFConstants.C_S_FIELD_DELIMITER);
 
             if (Convert.ToInt32(inputMessage[0]) == eBuzzMFMessages.MFConstants.C_V_MF_SWP_ORDER_PLACED)
                 formattedMessage = allMsg[0];
